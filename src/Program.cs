@@ -34,8 +34,21 @@ namespace CopyApp
             });
             AddClipboardFormatListener(source.Handle);
 
+            var tray = new System.Windows.Forms.NotifyIcon
+            {
+                Icon = System.Drawing.SystemIcons.Application,
+                Text = "CopyApp",
+                ContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(),
+                Visible = true
+            };
+            tray.ContextMenuStrip.Items.Add("Settings", null, (s, e) => SettingsWindow.Open(config, pill));
+            tray.ContextMenuStrip.Items.Add("Exit", null, (s, e) => app.Shutdown());
+            tray.DoubleClick += (s, e) => SettingsWindow.Open(config, pill);
+
             app.Run();
-            // TrimMemory collects garbage, so the listener is kept alive until the app ends.
+            // Disposing after Run removes the tray icon on exit. TrimMemory collects garbage, so
+            // this also keeps the icon and the listener alive until the app ends.
+            tray.Dispose();
             source.Dispose();
         }
 
