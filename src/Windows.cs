@@ -255,11 +255,10 @@ namespace CopyApp
                 AllowsTransparency = true,
                 PopupAnimation = System.Windows.Controls.Primitives.PopupAnimation.Fade
             };
-            // While wasOpen is set, a mouse-up on the box does not reopen the popup. The flag
-            // clears as soon as the dispatcher runs the queued reset.
+            // A press on the box that closes the popup sets wasOpen, so the mouse-up of the same
+            // click does not reopen it. That mouse-up clears the flag.
             popup.Closed += (s, e) => { 
-                wasOpen = true; 
-                this.Dispatcher.BeginInvoke(new Action(() => wasOpen = false)); 
+                wasOpen = System.Windows.Input.Mouse.LeftButton == MouseButtonState.Pressed && new Rect(RenderSize).Contains(System.Windows.Input.Mouse.GetPosition(this)); 
             };
 
             PopulatePopup(itemFont);
@@ -269,6 +268,7 @@ namespace CopyApp
             this.MouseLeftButtonDown += (s, e) => { e.Handled = true; };
             this.MouseLeftButtonUp += (s, e) => {
                 if (!wasOpen) popup.IsOpen = true;
+                wasOpen = false;
                 e.Handled = true;
             };
         }
